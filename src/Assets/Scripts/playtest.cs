@@ -518,6 +518,7 @@ public class playtest : MonoBehaviour {
 
 		show.SetActive (true);
 		displayTime = 0;
+		recTime = 0;
 		timer.text = "00:00";
 		recbtn.SetActive (false);
 		help.SetActive (false);
@@ -772,6 +773,7 @@ public class playtest : MonoBehaviour {
 		stopbtn.SetActive (true);
 		go_PlayClose.SetActive (false);
 		displayTime = 0;
+		recTime = 0;
 		timer.text = "00:00";
 	}
 
@@ -1233,7 +1235,7 @@ public class playtest : MonoBehaviour {
 			number [3] = 0;
 			number [4] = 0;
 			number [5] = 0;
-			number [6] = 0;
+			number [0] = 0;
 		}
 
 	}
