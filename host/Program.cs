@@ -34,7 +34,8 @@ public static class Program {
 			var words = line.Trim ().Split (' ', 3);
 			var rest = line.Trim ().Split (' ', 2);
 			int frames = 1;
-			int finger = words.Length > 1 && int.TryParse (words [1], out finger) ? finger : -1;
+			int finger;
+			int.TryParse (words.Length > 1 ? words [1] : "", out finger);
 			int index = touches.FindIndex (t => t.fingerId == finger);
 			switch (words [0]) {
 			case "down":
