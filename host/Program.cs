@@ -104,13 +104,12 @@ public static class Program {
 		foreach (var image in game.AnimImage) image.AddComponent (typeof (Animator));
 		game.go_PlayText.AddComponent (typeof (Text));
 		game.go_DeleteText.AddComponent (typeof (Text));
-		game.go_PlayScroll.transform.SetParent (new GameObject ("playpanel").transform);
+		game.go_PlayScroll.transform.SetParent (new GameObject ("playpanel") { activeSelf = false }.transform);
 		game.go_DeleteScroll.transform.SetParent (game.deletepanel.transform);
 		game.go_Playobj.transform.SetParent (game.go_PlayScroll.transform);
 		game.go_Deleteobj.transform.SetParent (game.go_DeleteScroll.transform);
 		game.go_PlayText.transform.SetParent (game.go_Playobj.transform);
 		game.go_DeleteText.transform.SetParent (game.go_Deleteobj.transform);
-		game.go_PlayScroll.transform.parent.gameObject.activeSelf = false;
 		foreach (var field in hidden) ((GameObject)typeof (playtest).GetField (field).GetValue (game)).activeSelf = false;
 		foreach (var obj in game.stabImage.Concat (game.touchpoint)) obj.activeSelf = false;
 		game.SendMessage ("Start");
