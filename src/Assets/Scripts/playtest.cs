@@ -77,7 +77,7 @@ public class playtest : MonoBehaviour {
 		recNo = PlayerPrefs.GetInt ("RecNo");
 		GoogleMobileAd.LoadInterstitialAd ();
 	}
-	IEnumerator What(Ok s){
+	IEnumerator PlayNote(Ok s){
 
 		as_Audio [s.as_No].clip = Oct[s.as_No].ac_AudioClip [s.ac_No];
 		as_Audio [s.as_No].Play ();
@@ -96,7 +96,7 @@ public class playtest : MonoBehaviour {
 		Debug.Log ("" + s.as_No);
 		yield return null;
 	}
-	IEnumerator What(okStruct s){
+	IEnumerator PlayNote(okStruct s){
 
 		if (playingMode) {
 			yield return new WaitForSeconds (s.time);
@@ -315,7 +315,7 @@ public class playtest : MonoBehaviour {
 								else {
 									s.time = 0;
 								}
-								StartCoroutine (What(s));
+								StartCoroutine (PlayNote(s));
 								break;
 							case "4":
 								s.as_No = 2;
@@ -327,7 +327,7 @@ public class playtest : MonoBehaviour {
 								else {
 									s.time = 0;
 								}
-								StartCoroutine (What(s));
+								StartCoroutine (PlayNote(s));
 								break;
 							case "5":
 								s.as_No = 1;
@@ -339,7 +339,7 @@ public class playtest : MonoBehaviour {
 								else {
 									s.time = 0;
 								}
-								StartCoroutine (What(s));
+								StartCoroutine (PlayNote(s));
 								break;
 							case "6":
 								s.as_No = 0;
@@ -351,7 +351,7 @@ public class playtest : MonoBehaviour {
 								else {
 									s.time = 0;
 								}
-								StartCoroutine (What(s));
+								StartCoroutine (PlayNote(s));
 								break;
 							}
 						}
@@ -380,7 +380,7 @@ public class playtest : MonoBehaviour {
 								else {
 									s.time = 0;
 								}
-								StartCoroutine (What(s));
+								StartCoroutine (PlayNote(s));
 							}
 							else if (hit.collider.name == "s413" && DELPlay) {
 								Ok s = new Ok();
@@ -394,7 +394,7 @@ public class playtest : MonoBehaviour {
 								else {
 									s.time = 0;
 								}
-								StartCoroutine (What(s));	
+								StartCoroutine (PlayNote(s));	
 							}
 							else if (hit.collider.name == "s513" && DELPlay) {
 								Ok s = new Ok();
@@ -408,7 +408,7 @@ public class playtest : MonoBehaviour {
 								else {
 									s.time = 0;
 								}
-								StartCoroutine (What(s));
+								StartCoroutine (PlayNote(s));
 							}
 							else if (hit.collider.name == "s613" && DELPlay) {
 								Ok s = new Ok();
@@ -422,7 +422,7 @@ public class playtest : MonoBehaviour {
 								else {
 									s.time = 0;
 								}
-								StartCoroutine (What(s));
+								StartCoroutine (PlayNote(s));
 							}
 						}
 					}
@@ -443,7 +443,7 @@ public class playtest : MonoBehaviour {
 								else {
 									s.time = 0;
 								}
-								StartCoroutine (What(s));
+								StartCoroutine (PlayNote(s));
 							}
 							else if (hit.collider.name == "s413" && DELPlay) {
 								s.as_No = 2;
@@ -456,7 +456,7 @@ public class playtest : MonoBehaviour {
 								else {
 									s.time = 0;
 								}
-								StartCoroutine (What(s));	
+								StartCoroutine (PlayNote(s));	
 							}
 							else if (hit.collider.name == "s513" && DELPlay) {
 								s.as_No = 1;
@@ -469,7 +469,7 @@ public class playtest : MonoBehaviour {
 								else {
 									s.time = 0;
 								}
-								StartCoroutine (What(s));
+								StartCoroutine (PlayNote(s));
 							}
 							else if (hit.collider.name == "s613" && DELPlay) {
 								s.as_No = 0;
@@ -482,7 +482,7 @@ public class playtest : MonoBehaviour {
 								else {
 									s.time = 0;
 								}
-								StartCoroutine (What(s));
+								StartCoroutine (PlayNote(s));
 							}
 						}
 					}
@@ -766,7 +766,7 @@ public class playtest : MonoBehaviour {
 				s.y = binR.ReadSingle ();
 				s.time = binR.ReadSingle ();
 				Record.Enqueue (s);
-				StartCoroutine (What (s));
+				StartCoroutine (PlayNote (s));
 			}
 		}
 		show.SetActive (true);
