@@ -37,8 +37,8 @@ public class playtest : MonoBehaviour {
 
 	public string fileName;
 
-	Vector3 temp = Vector3.zero;
-	Vector3 getval, stringsize;
+	Vector3 touchPos = Vector3.zero;
+	Vector3 lastTouchPos, stringsize;
 
 
 
@@ -67,7 +67,7 @@ public class playtest : MonoBehaviour {
 
 	public GameObject[] touchpoint;
 
-	int xy;
+	int lastString;
 	void Start ()
 	{
 		GoogleMobileAd.Init ();
@@ -92,7 +92,7 @@ public class playtest : MonoBehaviour {
 			stabImage [s.as_No].SetActive (true);
 		}
 		Debug.Log (stabImage [s.as_No].activeInHierarchy);
-		xy = s.as_No;
+		lastString = s.as_No;
 		Debug.Log ("" + s.as_No);
 		yield return null;
 	}
@@ -159,14 +159,14 @@ public class playtest : MonoBehaviour {
 
 			foreach (Touch touch in Input.touches) {
 
-				temp = Camera.main.ScreenToWorldPoint (touch.position);
+				touchPos = Camera.main.ScreenToWorldPoint (touch.position);
 
-				getval = touch.position - touch.deltaPosition;
-				getval = Camera.main.ScreenToWorldPoint (getval);
+				lastTouchPos = touch.position - touch.deltaPosition;
+				lastTouchPos = Camera.main.ScreenToWorldPoint (lastTouchPos);
 				fingrID = touch.fingerId;
-				if (temp.x < 9.5f) {
+				if (touchPos.x < 9.5f) {
 					if (touch.phase == TouchPhase.Began) {
-						RaycastHit2D hit = Physics2D.Raycast (temp, Vector2.up);
+						RaycastHit2D hit = Physics2D.Raycast (touchPos, Vector2.up);
 
 						if (hit.collider != null) {
 
@@ -234,7 +234,7 @@ public class playtest : MonoBehaviour {
 
 
 					if (touch.phase == TouchPhase.Moved) {
-						RaycastHit2D hit = Physics2D.Raycast (temp, Vector2.up);
+						RaycastHit2D hit = Physics2D.Raycast (touchPos, Vector2.up);
 
 						if (hit.collider != null && DELPlay) {
 
@@ -300,8 +300,8 @@ public class playtest : MonoBehaviour {
 							}
 						}
 					}
-					if (Mathf.Abs (temp.y - getval.y)>0.32f && touch.phase == TouchPhase.Moved) {
-						RaycastHit2D hit = Physics2D.Raycast (temp, Vector2.up);
+					if (Mathf.Abs (touchPos.y - lastTouchPos.y)>0.32f && touch.phase == TouchPhase.Moved) {
+						RaycastHit2D hit = Physics2D.Raycast (touchPos, Vector2.up);
 						if (hit.collider != null && DELPlay) {
 							Ok s = new Ok();
 							switch(hit.collider.name.Substring(1,1)){
@@ -363,9 +363,9 @@ public class playtest : MonoBehaviour {
 					}
 				}
 
-				if (temp.x > 9.5f) {
+				if (touchPos.x > 9.5f) {
 					if (touch.phase == TouchPhase.Began) {
-						RaycastHit2D hit = Physics2D.Raycast (temp, Vector2.up);
+						RaycastHit2D hit = Physics2D.Raycast (touchPos, Vector2.up);
 
 						if (hit.collider != null) {
 							if (hit.collider.name == "s313" && DELPlay) {
@@ -426,8 +426,8 @@ public class playtest : MonoBehaviour {
 							}
 						}
 					}
-					if (touch.phase == TouchPhase.Moved && Mathf.Abs (temp.y - getval.y) > 0.32f) {
-						RaycastHit2D hit = Physics2D.Raycast (temp, Vector2.up);
+					if (touch.phase == TouchPhase.Moved && Mathf.Abs (touchPos.y - lastTouchPos.y) > 0.32f) {
+						RaycastHit2D hit = Physics2D.Raycast (touchPos, Vector2.up);
 
 						if (hit.collider != null) {
 							Ok s = new Ok();
@@ -491,9 +491,9 @@ public class playtest : MonoBehaviour {
 				if (touch.phase == TouchPhase.Ended) {
 					Debug.Log ("fingrid = " + touch.fingerId);
 					if (touch.fingerId == 0) {
-						Debug.Log ("gotit " + xy);
-						stabImage [xy].SetActive (false);
-						AnimImage [xy].GetComponent <RectTransform> ().offsetMin = new Vector2 (-8.5f, 0);
+						Debug.Log ("gotit " + lastString);
+						stabImage [lastString].SetActive (false);
+						AnimImage [lastString].GetComponent <RectTransform> ().offsetMin = new Vector2 (-8.5f, 0);
 
 					}
 				}
