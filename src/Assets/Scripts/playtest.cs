@@ -26,7 +26,7 @@ public class playtest : MonoBehaviour {
 	public float T,recTime;
 	public int no;
 	public int displayTime;
-	public int lol;
+	public int noteCount;
 	public int O,time;
 	public int[] number;
 	public int recNo;
@@ -539,7 +539,7 @@ public class playtest : MonoBehaviour {
 		playingMode = false;
 		DELPlay = true;
 		show.SetActive (false);
-		lol = Record.Count;
+		noteCount = Record.Count;
 		Ok s = new Ok();
 		recNo ++;
 		PlayerPrefs.SetInt ("RecNo", recNo);
@@ -547,7 +547,7 @@ public class playtest : MonoBehaviour {
 		fileName = "Recording "+recNo;
 		PlayerPrefs.SetString ("RecordNO", fileName);
 		PlayerPrefs.Save ();
-		if (lol > 0) {
+		if (noteCount > 0) {
 			DELPlay = false;
 			keyboard = TouchScreenKeyboard.Open(fileName, TouchScreenKeyboardType.Default);
 			while (true) {
@@ -580,9 +580,9 @@ public class playtest : MonoBehaviour {
 			else {
 				binW.Write(100);
 			}
-						binW.Write (lol);
+						binW.Write (noteCount);
 						binW.Write (displayTime);
-						for (int i = 0; i < lol; i++) {
+						for (int i = 0; i < noteCount; i++) {
 							s = (Ok)Record.Dequeue ();
 				
 							binW.Write (s.as_No);
@@ -632,9 +632,9 @@ public class playtest : MonoBehaviour {
 			else {
 				binW.Write(100);
 			}
-			binW.Write (lol);
+			binW.Write (noteCount);
 			binW.Write (displayTime);
-			for (int i = 0; i < lol; i++) {
+			for (int i = 0; i < noteCount; i++) {
 
 				s = (Ok)Record.Dequeue ();
 				binW.Write (s.as_No);
@@ -755,11 +755,11 @@ public class playtest : MonoBehaviour {
 				TbSource.Play ();
 			}
 
-			lol = binR.ReadInt32 ();
+			noteCount = binR.ReadInt32 ();
 			time = binR.ReadInt32();
 
 			Record.Clear ();
-			for (int i = 0; i < lol; i++) {
+			for (int i = 0; i < noteCount; i++) {
 				okStruct s;
 				s.as_No = binR.ReadInt32 ();
 				s.ac_No = binR.ReadInt32 ();
