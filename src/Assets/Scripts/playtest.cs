@@ -661,8 +661,8 @@ public class playtest : MonoBehaviour {
 	}
 
 	public void onPlay(){
-		string[] fle = UnifiedIO.Directory.EnumerateFiles ("");
-		if(fle.Length ==0)
+		string[] files = UnifiedIO.Directory.EnumerateFiles ("");
+		if(files.Length ==0)
 		{
 			PlayMsg ();
 			return;
@@ -682,14 +682,14 @@ public class playtest : MonoBehaviour {
 			go_PlayText.SetActive (false);
 		}
 
-		if (fle.Length > 0) {
+		if (files.Length > 0) {
 			go_PlayScroll.transform.parent.gameObject.SetActive (true);
 			go_PlayText.SetActive (true);
 
-			go_PlayText.GetComponent<Text>().text = fle [0].Substring (0, fle [0].Length - 4);
-			for (int i = 1; i < fle.Length; i++) {
+			go_PlayText.GetComponent<Text>().text = files [0].Substring (0, files [0].Length - 4);
+			for (int i = 1; i < files.Length; i++) {
 				GameObject temp = (GameObject)Instantiate (go_PlayText, go_PlayText.transform.position, Quaternion.identity);
-				temp.GetComponent<Text>().text = fle [i].Substring (0, fle [i].Length - 4);
+				temp.GetComponent<Text>().text = files [i].Substring (0, files [i].Length - 4);
 				temp.transform.SetParent (go_Playobj.transform);
 				temp.transform.localScale = Vector3.one;
 			}
@@ -735,7 +735,7 @@ public class playtest : MonoBehaviour {
 		fileName = PlayerPrefs.GetString ("RecordNO");
 	}
 
-	public void Play(Text my){
+	public void Play(Text entry){
 		if (number [O] == 0) {
 			stabImage [O].SetActive (true);
 
@@ -745,7 +745,7 @@ public class playtest : MonoBehaviour {
 		playingMode = true;
 		go_PlayScroll.transform.parent.gameObject.SetActive (false);
 		StopLoop ();
-		Stream myStream = UnifiedIO.File.GetReadStream (my.text + ".txt");
+		Stream myStream = UnifiedIO.File.GetReadStream (entry.text + ".txt");
 		using (BinaryReader binR = new BinaryReader (myStream)) {
 
 			int num = binR.ReadInt32 ();
@@ -779,8 +779,8 @@ public class playtest : MonoBehaviour {
 
 	public void OnDelete(){
 		DELPlay = false;
-		string[] fl = UnifiedIO.Directory.EnumerateFiles ("");
-		if(fl.Length ==0)
+		string[] files = UnifiedIO.Directory.EnumerateFiles ("");
+		if(files.Length ==0)
 		{
 			DeleteMsg ();
 			return;
@@ -801,13 +801,13 @@ public class playtest : MonoBehaviour {
 		else {
 			go_DeleteText.SetActive (false);
 		}
-		if (fl.Length > 0) {
+		if (files.Length > 0) {
 			go_DeleteScroll.transform.parent.gameObject.SetActive (true);
 			go_DeleteText.SetActive (true);
-			go_DeleteText.GetComponent<Text>().text = fl [0].Substring (0, fl [0].Length - 4);
-			for (int i = 1; i < fl.Length; i++) {
+			go_DeleteText.GetComponent<Text>().text = files [0].Substring (0, files [0].Length - 4);
+			for (int i = 1; i < files.Length; i++) {
 				GameObject temp = (GameObject)Instantiate (go_DeleteText, go_DeleteText.transform.position, Quaternion.identity);
-				temp.GetComponent<Text>().text = fl [i].Substring (0, fl [i].Length - 4);
+				temp.GetComponent<Text>().text = files [i].Substring (0, files [i].Length - 4);
 				temp.transform.SetParent (go_Deleteobj.transform);
 				temp.transform.localScale = Vector3.one;
 			}
@@ -851,11 +851,11 @@ public class playtest : MonoBehaviour {
 		GoogleMobileAd.ShowInterstitialAd ();
 	}
 
-	public void Delete(Text ok){
+	public void Delete(Text entry){
 
-		Debug.Log (ok.text + "");
+		Debug.Log (entry.text + "");
 		DELPlay = true;
-		deltext = ok.text;
+		deltext = entry.text;
 		go_DeleteClose.SetActive (true);
 		go_Delete.SetActive (false);
 		go_DeleteScroll.transform.parent.gameObject.SetActive (false);
