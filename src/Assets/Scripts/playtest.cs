@@ -93,7 +93,7 @@ public class playtest : MonoBehaviour {
 		}
 		Debug.Log (stabImage [s.as_No].activeInHierarchy);
 		lastString = s.as_No;
-		Debug.Log ("" + s.as_No);
+		Debug.Log (s.as_No);
 		yield return null;
 	}
 	IEnumerator PlayNote(okStruct s){
@@ -688,7 +688,7 @@ public class playtest : MonoBehaviour {
 
 			go_PlayText.GetComponent<Text>().text = files [0].Substring (0, files [0].Length - 4);
 			for (int i = 1; i < files.Length; i++) {
-				GameObject temp = (GameObject)Instantiate (go_PlayText, go_PlayText.transform.position, Quaternion.identity);
+				GameObject temp = Instantiate (go_PlayText, go_PlayText.transform.position, Quaternion.identity);
 				temp.GetComponent<Text>().text = files [i].Substring (0, files [i].Length - 4);
 				temp.transform.SetParent (go_Playobj.transform);
 				temp.transform.localScale = Vector3.one;
@@ -791,10 +791,10 @@ public class playtest : MonoBehaviour {
 		helpbtn.interactable = false;
 		go_DeleteScroll.transform.parent.gameObject.SetActive (true);
 		Transform[] trans = go_Deleteobj.GetComponentsInChildren <Transform> ();
-		Debug.Log("" + trans.Length);
+		Debug.Log(trans.Length);
 		if (trans.Length > 2) {
 			for (int i = 2; i < trans.Length; i++) {
-				Debug.Log(""+trans[i].name);
+				Debug.Log(trans[i].name);
 				Destroy (trans [i].gameObject);
 			}
 		}
@@ -806,7 +806,7 @@ public class playtest : MonoBehaviour {
 			go_DeleteText.SetActive (true);
 			go_DeleteText.GetComponent<Text>().text = files [0].Substring (0, files [0].Length - 4);
 			for (int i = 1; i < files.Length; i++) {
-				GameObject temp = (GameObject)Instantiate (go_DeleteText, go_DeleteText.transform.position, Quaternion.identity);
+				GameObject temp = Instantiate (go_DeleteText, go_DeleteText.transform.position, Quaternion.identity);
 				temp.GetComponent<Text>().text = files [i].Substring (0, files [i].Length - 4);
 				temp.transform.SetParent (go_Deleteobj.transform);
 				temp.transform.localScale = Vector3.one;
@@ -853,7 +853,7 @@ public class playtest : MonoBehaviour {
 
 	public void Delete(Text entry){
 
-		Debug.Log (entry.text + "");
+		Debug.Log (entry.text);
 		DELPlay = true;
 		deltext = entry.text;
 		go_DeleteClose.SetActive (true);
