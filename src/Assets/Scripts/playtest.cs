@@ -540,7 +540,6 @@ public class playtest : MonoBehaviour {
 		DELPlay = true;
 		show.SetActive (false);
 		noteCount = Record.Count;
-		Ok s = new Ok();
 		recNo ++;
 		PlayerPrefs.SetInt ("RecNo", recNo);
 		PlayerPrefs.Save ();
@@ -583,7 +582,7 @@ public class playtest : MonoBehaviour {
 						binW.Write (noteCount);
 						binW.Write (displayTime);
 						for (int i = 0; i < noteCount; i++) {
-							s = (Ok)Record.Dequeue ();
+							Ok s = (Ok)Record.Dequeue ();
 				
 							binW.Write (s.as_No);
 							binW.Write (s.ac_No);
@@ -621,7 +620,6 @@ public class playtest : MonoBehaviour {
 		DELPlay = true;
 		playingMode = false;
 		show.SetActive (false);
-		Ok s = new Ok();
 		UnifiedIO.File.Delete (fileName + ".txt");
 		UnifiedIO.File.CreateEmpty (fileName + ".txt");
 		Stream myStream = UnifiedIO.File.GetWriteStream (fileName + ".txt");
@@ -636,7 +634,7 @@ public class playtest : MonoBehaviour {
 			binW.Write (displayTime);
 			for (int i = 0; i < noteCount; i++) {
 
-				s = (Ok)Record.Dequeue ();
+				Ok s = (Ok)Record.Dequeue ();
 				binW.Write (s.as_No);
 				binW.Write (s.ac_No);
 				binW.Write (s.y);
