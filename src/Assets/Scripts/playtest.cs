@@ -1226,8 +1226,7 @@ public class playtest : MonoBehaviour {
 	}
 
 	public void onBgn(){
-		if (number [O] > 0) {
-		} else {
+		if (number [O] <= 0) {
 			number [1] = 0;
 			number [2] = 0;
 			number [3] = 0;
